@@ -1,0 +1,21 @@
+using GoogleMobileAds.Api;
+
+namespace GoogleMobileAds.Common
+{
+    /// <summary>
+    /// Banner operations a platform client implements. Creation takes the ad unit id, size and
+    /// AdPosition anchor.
+    /// </summary>
+    internal interface IGoogleMobileAdsBannerClient
+    {
+        void CreateBannerView(string adUnitId, AdSize adSize, AdPosition position);
+
+        void LoadAd(AdRequest request);
+
+        void ShowBannerView();
+
+        void HideBannerView();
+
+        void DestroyBannerView();
+    }
+}

@@ -1,0 +1,23 @@
+using GoogleMobileAds.Api;
+
+namespace GoogleMobileAds.Common
+{
+    /// <summary>
+    /// Interstitial operations a platform client implements. IsLoaded reports whether an ad is
+    /// ready for ShowInterstitial.
+    /// </summary>
+    internal interface IGoogleMobileAdsInterstitialClient
+    {
+        void CreateInterstitialAd(string adUnitId);
+
+        void LoadAd(AdRequest request);
+
+        bool IsLoaded();
+
+        void ShowInterstitial();
+
+        void DestroyInterstitial();
+
+        void SetInAppPurchaseParams(IInAppPurchaseListener listener, string androidPublicKey);
+    }
+}
