@@ -264,7 +264,7 @@ public class GameManager : MonoBehaviour {
 		gameObject.GetComponent<ProjectileFollow>().TouchGuard = false;
 		nextLevelPanel.SetActive(true);
 
-		while (nextLevelPanel.transform.GetChild(0).localPosition.y > 112.37)
+		while (nextLevelPanel.transform.GetChild(0).localPosition.y > 112.37f)
 		{
 			nextLevelPanel.transform.GetChild(0).localPosition = Vector3.MoveTowards(nextLevelPanel.transform.GetChild(0).localPosition, new Vector3(0,112.37f,0), 5);
 			yield return new WaitForSeconds(0.01f);
@@ -371,7 +371,7 @@ public class GameManager : MonoBehaviour {
 		gameOverPanel.SetActive(true);
 
 		// Slides the panel down 5 units per step until it rests at y 112.37.
-		while (gameOverPanel.transform.GetChild(0).localPosition.y > 112.37)
+		while (gameOverPanel.transform.GetChild(0).localPosition.y > 112.37f)
 		{
 			gameOverPanel.transform.GetChild(0).localPosition = Vector3.MoveTowards(gameOverPanel.transform.GetChild(0).localPosition, new Vector3(0,112.37f,0), 5);
 			yield return new WaitForSeconds(0.01f);
