@@ -117,10 +117,7 @@ public static class Program
         return g;
     }
 
-    static Text Label(string name, GameObject parent)
-    {
-        return Obj(name, parent).AddComponent<Text>();
-    }
+    static Text Label(string name, GameObject parent) => Obj(name, parent).AddComponent<Text>();
 
     // A sound button whose child 0 is the mute mark.
     static void SoundButton(GameObject parent, Action<GameObject> settings)

@@ -26,15 +26,11 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            objects.Clear();
-            destroyQueue.Clear();
+            Clear();
             scenes.Clear();
-            routines.Clear();
-            Physics2D.touching.Clear();
             scene = pendingScene = -1;
             frame = 0;
             quit = mouseHeld = wasHeld = false;
-            mouseTarget = null;
             Input.mousePosition = Vector3.zero;
             Input.touches = new Touch[0];
             Input.keyDown = null;
@@ -184,14 +180,21 @@ namespace UnityEngine
             g.transform.parent = null;
         }
 
-        // At the end of the frame the old scene's objects go and the new one is built, then it wakes.
-        static void Load()
+        static void Clear()
         {
             foreach (GameObject g in objects) g.destroyed = true;
             objects.Clear();
+            destroyQueue.Clear();
             routines.Clear();
             Physics2D.touching.Clear();
             mouseTarget = null;
+        }
+
+        // At the end of the frame the old scene's objects go and the new one is built; it wakes and starts before
+        // any input reaches it.
+        static void Load()
+        {
+            Clear();
             scene = pendingScene;
             pendingScene = -1;
             building = true;
