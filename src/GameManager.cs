@@ -273,23 +273,22 @@ public class GameManager : MonoBehaviour {
 		int i = 0;
 
 		// Counts the shown score up in shrinking steps: 10% of score until half, 5% until 80%,
-		// 2.5% until 95%, then jumps to score. With score below 10 the step is 0, and the loop
-		// only ends once i passes a threshold and reaches the final branch; a score of 0 skips the
-		// loop.
+		// 2.5% until 95%, then jumps to score. Each step is at least 1, so small scores count up
+		// too; a score of 0 skips the loop.
 		while (i<score)
 		{
 			yield return new WaitForSeconds(0.1f);
 			if (i <= score * 0.5)
 			{
-				i += (int)(score * 0.1f);
+				i += Mathf.Max(1, (int)(score * 0.1f));
 			}
 			else if (i <= score * 0.8)
 			{
-				i += (int)(score * 0.05f);
+				i += Mathf.Max(1, (int)(score * 0.05f));
 			}
 			else if (i <= score * 0.95)
 			{
-				i += (int)(score * 0.025f);
+				i += Mathf.Max(1, (int)(score * 0.025f));
 			}
 			else 
 			{

@@ -22,8 +22,8 @@ public class HT_Explode : MonoBehaviour {
 	IEnumerator WaitForParticles () {
 		yield return new WaitForSeconds(0.05f);
 		// Kinematic bodies have not been launched, so releasing the mouse over them shows no
-		// particles.
-		if (!GetComponent<Rigidbody2D>().isKinematic)
+		// particles; nor does it once the explosion has destroyed them.
+		if (!GetComponent<Rigidbody2D>().isKinematic && childList[0] != null)
 		{
 			childList[0].gameObject.SetActive(true);
 			childList[1].gameObject.SetActive(true);

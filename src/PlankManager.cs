@@ -49,9 +49,8 @@ public class PlankManager : MonoBehaviour {
 				GetComponent<SpriteRenderer>().sprite = damagedSprite;
 			}
 
-			// Impacts after health is already at 0 can start this again and award the prize again,
-			// since the collider is disabled only inside the coroutine.
-			if (health <= 0) {
+			// The collider is disabled once the plank breaks, so it breaks and scores only once.
+			if (health <= 0 && GetComponent<Collider2D>().enabled) {
 				StartCoroutine(WaitedForDestroyPlank());
 			}	
 		}
@@ -72,7 +71,7 @@ public class PlankManager : MonoBehaviour {
 			GetComponent<SpriteRenderer>().sprite = damagedSprite;
 		}
 		
-		if (health <= 0) {
+		if (health <= 0 && GetComponent<Collider2D>().enabled) {
 			StartCoroutine(WaitedForDestroyPlank());
 		}	
 	}

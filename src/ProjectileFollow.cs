@@ -59,7 +59,8 @@ public class ProjectileFollow : MonoBehaviour {
                         transform.position = position;
                     }
                 }
-                if( Input.touchCount == 2)
+                // Zooms once a frame, on the second finger's turn.
+                if( Input.touchCount == 2 && t.Equals(Input.GetTouch(1)))
                 {
                     Touch touchZero = Input.GetTouch(0);
                     Touch touchOne = Input.GetTouch(1);

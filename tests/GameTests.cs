@@ -187,8 +187,8 @@ public class GameTests
         Do("swipe -200");
         Assert.Equal(25, Camera.main.transform.position.x);
         Do("pinch -100");
-        Assert.Equal(110, Camera.main.fieldOfView, 3);
-        Assert.Equal(12.5f * 20 / 29, Find("farLeft").transform.position.x, 3);
+        Assert.Equal(100, Camera.main.fieldOfView, 3);
+        Assert.Equal(12.5f * 10 / 29, Find("farLeft").transform.position.x, 3);
         Do("pinch 1000");
         Assert.Equal(90, Camera.main.fieldOfView);
     }
@@ -218,8 +218,10 @@ public class GameTests
         Assert.Equal(43, plank.health);
         Assert.Equal("Damaged", plank.GetComponent<SpriteRenderer>().sprite.name);
         Assert.Equal(0, Manager.score);
+        plank.ReduceHealth();
         Hit(plank, ground, 5);
         Assert.True(Gone(plank.gameObject));
+        Do("wait 0.3");
         Assert.Equal(plank.prize, Manager.score);
     }
 
@@ -308,12 +310,13 @@ public class GameTests
     public void StarsFollowTheTaskScoreAndNeitherStarsNorTheHighScoreFall()
     {
         StartLevel(1);
-        foreach (var (score, stars) in new[] { (5849, 0), (5850, 1), (9750, 2), (13000, 3), (6000, 3) })
+        foreach (var (score, stars) in new[] { (15, 0), (5849, 0), (5850, 1), (9750, 2), (13000, 3), (6000, 3) })
         {
             Manager.score = score;
             Manager.OpenNextLevelPanel();
             Do("wait 8");
             Assert.Equal(stars, PlayerPrefs.GetInt("Level1StarsNumber"));
+            Assert.Equal("SCORE :" + score, Text("Level Score"));
         }
         Assert.Equal(13000, PlayerPrefs.GetInt("Level1HighScore"));
         Assert.Equal("HIGHSCORE :13000", Text("Level High Score"));

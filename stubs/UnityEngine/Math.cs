@@ -69,6 +69,7 @@ namespace UnityEngine
     {
         public static float Clamp(float value, float min, float max) => Math.Max(min, Math.Min(max, value));
         public static float Abs(float f) => Math.Abs(f);
+        public static int Max(int a, int b) => Math.Max(a, b);
     }
 
     public static class Random
