@@ -196,7 +196,7 @@ public static class Program
         var gm = cam.AddComponent<GameManager>();
         var follow = cam.AddComponent<ProjectileFollow>();
         cam.AddComponent<InstertitialReklam>().adUnitId = "level-interstitial";
-        gm.lwlList = levels.GetRange(s * 15, 15);
+        gm.lvlList = levels.GetRange(s * 15, 15);
         gm.soundList = new[] { sound, sound };
         follow.farLeft = Obj("farLeft").transform;
         follow.farRight = Obj("farRight", null, 25).transform;

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// </summary>
 public class GameManager : MonoBehaviour {
 
-	public List<GameObject> lwlList;
+	public List<GameObject> lvlList;
 	public int score;
 	public int highScore;
 	[Space(20)]
@@ -41,13 +41,13 @@ public class GameManager : MonoBehaviour {
 		}
 
 		// levelHavuzunda level vagsa levelBuild
-		if (PlayerPrefs.GetInt("selectedLevel", 0) < lwlList.Count)
+		if (PlayerPrefs.GetInt("selectedLevel", 0) < lvlList.Count)
 		{
-			Instantiate(lwlList[PlayerPrefs.GetInt("selectedLevel", 0)], new Vector3(0,0,0), Quaternion.identity);
+			Instantiate(lvlList[PlayerPrefs.GetInt("selectedLevel", 0)], new Vector3(0,0,0), Quaternion.identity);
 
 			// High scores are keyed by the level prefab name, so renaming a prefab loses its saved
 			// score.
-			highScore = PlayerPrefs.GetInt(lwlList[PlayerPrefs.GetInt("selectedLevel")].name + "HighScore");
+			highScore = PlayerPrefs.GetInt(lvlList[PlayerPrefs.GetInt("selectedLevel")].name + "HighScore");
 			gamePanel.transform.GetChild(1).GetComponent<Text>().text = "SCORE :" + score + "   HIGHSCORE :" + highScore;
 		}
 
@@ -80,7 +80,7 @@ public class GameManager : MonoBehaviour {
 		GetComponent<AudioSource>().Play();
 
 		// havuzda var mý?
-		if ((PlayerPrefs.GetInt("selectedLevel")) < lwlList.Count - 1)
+		if ((PlayerPrefs.GetInt("selectedLevel")) < lvlList.Count - 1)
 		{
 			PlayerPrefs.SetInt("selectedLevel", PlayerPrefs.GetInt("selectedLevel") + 1);
 			SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
@@ -122,8 +122,8 @@ public class GameManager : MonoBehaviour {
 		// Global level number assumes 15 levels per scene and that scene index 2 holds the first
 		// group, e.g. selectedLevel 3 in build index 3 gives 3+1+15 = Level 19.
 		pausedPanel.transform.GetChild(0).GetChild(5).GetComponent<Text>().text = "Level " + (PlayerPrefs.GetInt("selectedLevel") + 1 + ((SceneManager.GetActiveScene().buildIndex - 2) * 15));
-		// Indexes lwlList by selectedLevel, so this throws if that value is out of range.
-		print (lwlList[PlayerPrefs.GetInt("selectedLevel")].name + "HighScore");
+		// Indexes lvlList by selectedLevel, so this throws if that value is out of range.
+		print (lvlList[PlayerPrefs.GetInt("selectedLevel")].name + "HighScore");
 		// Blocks input to projectile handling while paused; ContinueGame sets it back.
 		gameObject.GetComponent<ProjectileFollow>().TouchGuard = false;
 	}
@@ -234,10 +234,10 @@ public class GameManager : MonoBehaviour {
 		// only when playing the furthest unlocked level.
 		if(PlayerPrefs.GetInt ("selectedLevel") >= PlayerPrefs.GetInt(SceneManager.GetActiveScene().name + "HighLevel") - 1)
 		{
-			print("...name+HighLevel :" + PlayerPrefs.GetInt(SceneManager.GetActiveScene().name  + "HighLevel") + "     count :" + lwlList.Count);
+			print("...name+HighLevel :" + PlayerPrefs.GetInt(SceneManager.GetActiveScene().name  + "HighLevel") + "     count :" + lvlList.Count);
 			// Once every level here is unlocked, clearing it raises OpenSelectedLock to this
 			// scene's build index, unless this is the last scene.
-			if (PlayerPrefs.GetInt(SceneManager.GetActiveScene().name + "HighLevel") == lwlList.Count)
+			if (PlayerPrefs.GetInt(SceneManager.GetActiveScene().name + "HighLevel") == lvlList.Count)
 			{
 				print ("if ...name+HighLevel >= lvlList.Count");
 				if (SceneManager.GetActiveScene().buildIndex < SceneManager.sceneCountInBuildSettings - 1)
@@ -303,7 +303,7 @@ public class GameManager : MonoBehaviour {
 		if (score > highScore)
 		{
 			highScore = score;
-			PlayerPrefs.SetInt(lwlList[PlayerPrefs.GetInt("selectedLevel")].name + "HighScore", highScore);
+			PlayerPrefs.SetInt(lvlList[PlayerPrefs.GetInt("selectedLevel")].name + "HighScore", highScore);
 			nextLevelPanel.transform.GetChild(0).GetChild(2).GetComponent<Text>().text = "HIGHSCORE :" + highScore;
 			nextLevelPanel.transform.GetChild(0).GetChild(2).GetComponent<Animation>().Play();
 			nextLevelPanel.transform.GetChild(0).GetChild(1).GetComponent<AudioSource>().Play();
@@ -319,9 +319,9 @@ public class GameManager : MonoBehaviour {
 			yield return new WaitForSeconds(0.5f);
 			nextLevelPanel.transform.GetChild(0).GetChild(3).GetComponent<Animation>().Play();
 			nextLevelPanel.transform.GetChild(0).GetChild(3).GetComponent<AudioSource>().Play();
-			if (1 > PlayerPrefs.GetInt (lwlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber"))
+			if (1 > PlayerPrefs.GetInt (lvlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber"))
 			{
-				PlayerPrefs.SetInt (lwlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber", 1);
+				PlayerPrefs.SetInt (lvlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber", 1);
 			}
 		}
 
@@ -330,9 +330,9 @@ public class GameManager : MonoBehaviour {
 			yield return new WaitForSeconds(0.5f);
 			nextLevelPanel.transform.GetChild(0).GetChild(4).GetComponent<Animation>().Play();
 			nextLevelPanel.transform.GetChild(0).GetChild(3).GetComponent<AudioSource>().Play();
-			if (2 > PlayerPrefs.GetInt(lwlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber"))
+			if (2 > PlayerPrefs.GetInt(lvlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber"))
 			{
-				PlayerPrefs.SetInt(lwlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber", 2);
+				PlayerPrefs.SetInt(lvlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber", 2);
 			}
 		}
 
@@ -341,7 +341,7 @@ public class GameManager : MonoBehaviour {
 			yield return new WaitForSeconds(0.5f);
 			nextLevelPanel.transform.GetChild(0).GetChild(5).GetComponent<Animation>().Play();
 			nextLevelPanel.transform.GetChild(0).GetChild(3).GetComponent<AudioSource>().Play();
-			PlayerPrefs.SetInt(lwlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber", 3);
+			PlayerPrefs.SetInt(lvlList[PlayerPrefs.GetInt("selectedLevel")].name + "StarsNumber", 3);
 		}
 
 		if (medalGuard)
