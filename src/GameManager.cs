@@ -80,7 +80,7 @@ public class GameManager : MonoBehaviour {
 		GetComponent<AudioSource>().Play();
 
 		// havuzda var mý?
-		if ((PlayerPrefs.GetInt("selectedLevel")) < lvlList.Count - 1)
+		if (PlayerPrefs.GetInt("selectedLevel") < lvlList.Count - 1)
 		{
 			PlayerPrefs.SetInt("selectedLevel", PlayerPrefs.GetInt("selectedLevel") + 1);
 			SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);

@@ -82,7 +82,7 @@ public class HT_Explode : MonoBehaviour {
 
 				if (var.tag == "Planks")
 				{
-					(var.gameObject.GetComponent<PlankManager>() as PlankManager).ReduceHealth();
+					var.gameObject.GetComponent<PlankManager>().ReduceHealth();
 				}
 			}
 

@@ -94,7 +94,7 @@ public class PlankManager : MonoBehaviour {
 		tempDamagedText.transform.parent = GameObject.Find("Canvas").transform;
 		tempDamagedText.transform.position = Camera.main.WorldToScreenPoint(transform.position);
 		tempDamagedText.transform.localScale = new Vector3(1,1,1);
-		tempDamagedText.GetComponent<Text>().text = string.Empty + prize;
+		tempDamagedText.GetComponent<Text>().text = "" + prize;
 
 		// Keeps the floating prize text over the plank on screen until its animation ends.
 		while (tempDamagedText.GetComponent<Animation>().isPlaying) {

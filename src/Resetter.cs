@@ -62,7 +62,7 @@ public class Resetter : MonoBehaviour
 
         gameManager.resetter = this;
 
-        gameManager.GetComponent<AudioSource>().clip = (gameManager.soundList[1]);
+        gameManager.GetComponent<AudioSource>().clip = gameManager.soundList[1];
         gameManager.GetComponent<AudioSource>().Play();
     }
 
