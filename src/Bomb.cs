@@ -11,7 +11,7 @@ public class Bomb : MonoBehaviour {
     public float explosiveLift = 10f;
 
     /// <summary>
-    /// Hits must be hard enough: the test on line 19 compares squared speed, so relative speed must
+    /// Hits must be hard enough: the test below compares squared speed, so relative speed must
     /// exceed about 2.24 (square root of 5).
     /// </summary>
     private void OnCollisionEnter2D(Collision2D col)
