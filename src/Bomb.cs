@@ -24,10 +24,10 @@ public class Bomb : MonoBehaviour {
             foreach (Collider2D objectbody in hitColliders) {
                 if(objectbody.GetComponent<Rigidbody2D>())
                 {
-                    Vector2 objectTransform = objectbody.transform.position;
+                    Vector2 objectPosition = objectbody.transform.position;
                     // Normalizing gives every body in the radius the same push, whatever its
                     // distance.
-                    objectbody.GetComponent<Rigidbody2D>().AddForce((objectTransform - bombPoint).normalized * power);
+                    objectbody.GetComponent<Rigidbody2D>().AddForce((objectPosition - bombPoint).normalized * power);
 
                     if(objectbody.tag =="Planks")
                     {

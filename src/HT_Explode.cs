@@ -72,17 +72,17 @@ public class HT_Explode : MonoBehaviour {
 
 		// Force has a fixed magnitude regardless of distance; only the direction depends on
 		// position.
-		foreach (Collider2D var in colliders2D) {
+		foreach (Collider2D hit in colliders2D) {
 
-			if (var.GetComponent<Rigidbody2D>())
+			if (hit.GetComponent<Rigidbody2D>())
 			{
-				Vector2 otherPos = var.transform.position;
-				var.GetComponent<Rigidbody2D>().AddForce((otherPos - grenadeOrigin).normalized * power);
+				Vector2 otherPos = hit.transform.position;
+				hit.GetComponent<Rigidbody2D>().AddForce((otherPos - grenadeOrigin).normalized * power);
 
 
-				if (var.tag == "Planks")
+				if (hit.tag == "Planks")
 				{
-					var.gameObject.GetComponent<PlankManager>().ReduceHealth();
+					hit.gameObject.GetComponent<PlankManager>().ReduceHealth();
 				}
 			}
 
