@@ -46,11 +46,11 @@ public class Bomb : MonoBehaviour {
             GetComponent<SpriteRenderer>().enabled = false;
             GetComponent<BoxCollider2D>().enabled = false;
             Destroy(GetComponent<Rigidbody2D>());
-            StartCoroutine(Deneme());
+            StartCoroutine(WaitForDestroy());
         }                    
         
     }
-    IEnumerator Deneme()
+    IEnumerator WaitForDestroy()
     {
         yield return new WaitForSeconds(0.5f);
         Destroy(gameObject);

@@ -57,10 +57,10 @@ public class PlankManager : MonoBehaviour {
 	}
 
 	public void ReduceHealth () {
-		StartCoroutine(Deneme());
+		StartCoroutine(WaitForExplosionDamage());
 	}
 
-	IEnumerator Deneme () {
+	IEnumerator WaitForExplosionDamage () {
 		// Waits for the explosion force to take effect, so damage follows the velocity it gave:
 		// speed 0.1 costs 500 health.
 		yield return new WaitForSeconds(0.2f);
