@@ -51,7 +51,7 @@ public class GameTests
         } });
 
     [Fact]
-    public void J1_IntroShowsTheLogoThenScrollsTheStoryIntoTheMenu()
+    public void IntroShowsTheLogoThenScrollsTheStoryIntoTheMenu()
     {
         Play("wait 1.9");
         Assert.True(Find("CompanyLogoPanel"));
@@ -64,7 +64,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J2_SoundIsSwitchedFromTheMenuAndThePausePanelAndKept()
+    public void SoundIsSwitchedFromTheMenuAndThePausePanelAndKept()
     {
         Play("click Skip", "click Sound");
         Assert.Equal(0, PlayerPrefs.GetInt("SoundGuard"));
@@ -90,7 +90,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J3_QuitPanelsOpenAndCloseAndYesQuits()
+    public void QuitPanelsOpenAndCloseAndYesQuits()
     {
         Play("click Skip", "key escape");
         Assert.True(Find("Quit Panel"));
@@ -107,7 +107,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J4_LinksOpenTheirAddresses()
+    public void LinksOpenTheirAddresses()
     {
         StartLevel(1);
         Do("click Pause", "click Game 1", "click Page", "click Game 2", "click Main Menu", "click Facebook", "click Twitter");
@@ -117,7 +117,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J5_InformationPanelAndBackToTheGamePanel()
+    public void InformationPanelAndBackToTheGamePanel()
     {
         Play("click Skip", "click Information");
         Assert.True(Find("Information Panel"));
@@ -128,7 +128,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J6_SectionsStayLockedUntilUnlocked()
+    public void SectionsStayLockedUntilUnlocked()
     {
         Play("click Skip", "click Play", "click Section 2");
         Assert.Null(Find("Level Panel"));
@@ -138,7 +138,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J7_LevelSelectShowsUnlockedLevelsWithTheirStars()
+    public void LevelSelectShowsUnlockedLevelsWithTheirStars()
     {
         PlayerPrefs.SetInt("Section1HighLevel", 3);
         PlayerPrefs.SetInt("Level1StarsNumber", 2);
@@ -153,7 +153,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J8_StartingALevelBuildsItShowsTheScoresAndPansToTheCatapult()
+    public void StartingALevelBuildsItShowsTheScoresAndPansToTheCatapult()
     {
         PlayerPrefs.SetInt("Level1HighScore", 700);
         Play("click Skip", "click Play", "click Section 1", "click Level1");
@@ -165,7 +165,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J9_TheRockIsDraggedWithinMaxStretchReleasedAndFollowed()
+    public void TheRockIsDraggedWithinMaxStretchReleasedAndFollowed()
     {
         StartLevel(1);
         Transform rock = All("Rock")[0].transform, catapult = Find("Catapult").transform;
@@ -179,7 +179,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J10_CameraPansWithinItsLimitsAndPinchZooms()
+    public void CameraPansWithinItsLimitsAndPinchZooms()
     {
         StartLevel(1);
         Do("swipe -50");
@@ -194,7 +194,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J11_AHardHitBreaksAPlankForItsPrize()
+    public void AHardHitBreaksAPlankForItsPrize()
     {
         StartLevel(1);
         Shoot("move -11 -1", 3);
@@ -226,7 +226,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J12_AHardHitKnocksAMonkeyOutForItsPrize()
+    public void AHardHitKnocksAMonkeyOutForItsPrize()
     {
         StartLevel(1);
         Shoot(Shot, 3);
@@ -256,7 +256,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J13_TheBombBoxAndTheGrenadeExplodeAndBreakPlanks()
+    public void TheBombBoxAndTheGrenadeExplodeAndBreakPlanks()
     {
         PlayerPrefs.SetInt("Section1HighLevel", 4);
         StartLevel(4);
@@ -274,7 +274,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J14_TheNextRockIsReadyOnceTheShotHasSettled()
+    public void TheNextRockIsReadyOnceTheShotHasSettled()
     {
         StartLevel(1);
         GameObject[] rocks = All("Rock");
@@ -289,7 +289,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J15_WinningCountsTheScoreWithTheRockBonusAndUnlocksTheNextLevel()
+    public void WinningCountsTheScoreWithTheRockBonusAndUnlocksTheNextLevel()
     {
         StartLevel(1);
         Shoot(Shot);
@@ -340,7 +340,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J16_NoRocksLeftAndMonkeysUpAfter15SecondsIsGameOver()
+    public void NoRocksLeftAndMonkeysUpAfter15SecondsIsGameOver()
     {
         StartLevel(1);
         Shoot(Short);
@@ -364,7 +364,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J17_PauseBlocksTheRockAndContinueResumes()
+    public void PauseBlocksTheRockAndContinueResumes()
     {
         StartLevel(1);
         Do("click Pause", "wait 1");
@@ -379,7 +379,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J18_ReplayNextLevelAndMainMenu()
+    public void ReplayNextLevelAndMainMenu()
     {
         StartLevel(1);
         Shoot(Short, 1);
@@ -410,7 +410,7 @@ public class GameTests
     }
 
     [Fact]
-    public void J19_TheMenuBannerHidesAndInterstitialsShow()
+    public void TheMenuBannerHidesAndInterstitialsShow()
     {
         Play("click Skip", "click Information", "click Back", "click Play", "click Section 1", "click Back");
         Assert.Equal(new[] { "banner 320x50 at Bottom shown", "banner hidden", "interstitial shown", "banner hidden", "banner hidden", "interstitial shown" },
